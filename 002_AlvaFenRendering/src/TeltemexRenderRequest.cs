@@ -12,4 +12,4 @@ public sealed record TeltemexRenderRequest(
     IReadOnlyList<string> EventNames,
     IReadOnlyList<string> PersonNames,
     IReadOnlyList<string> TagNames,
-    byte[] MapImageBytes);
+    byte[]? MapImageBytes);

@@ -45,3 +45,7 @@ public sealed record EventCategoryContextItem(
     string Name,
     string CategoryType,
     string? Description);
+
+public sealed record TagContextItem(
+    Guid TagId,
+    string Name);
