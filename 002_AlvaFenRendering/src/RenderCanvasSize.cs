@@ -4,10 +4,3 @@ namespace AlvaFen.Rendering;
 /// A named render canvas, such as "wide-1080" or "tall-1920", and its size in pixels.
 /// </summary>
 public sealed record RenderCanvasSize(string Key, int Width, int Height);
-
-public enum RenderLibraryPublishOutcomeKind
-{
-    Published = 0,
-    Skipped = 1,
-    Failed = 2,
-}
