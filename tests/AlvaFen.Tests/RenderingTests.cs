@@ -56,7 +56,8 @@ public class RenderingTests : TestFiles
     {
         string source = Image("photo.jpg", 1000, 800);
         var editor = new SkiaPhotoEditorRenderer();
-        Assert.Equal((1000, 800), (editor.LoadSource(source).SourceWidth, editor.LoadSource(source).SourceHeight));
+        PhotoEditorSource loaded = editor.LoadSource(source);
+        Assert.Equal((1000, 800), (loaded.SourceWidth, loaded.SourceHeight));
 
         string output = Path.Combine(Folder, "edit.jpg");
         editor.Export(new(source, output, 400, 0, 200, 400, PhotoEditorOrientation.Portrait, 1080, 2160));
