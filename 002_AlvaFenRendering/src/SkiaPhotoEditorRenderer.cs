@@ -51,8 +51,8 @@ public sealed class SkiaPhotoEditorRenderer
     }
 
     /// <summary>
-    /// The crop frame may run past the image; only the overlapping part is drawn, stretched across
-    /// the whole requested output.
+    /// The crop frame may run past the image; only the overlapping part is drawn, at its place in
+    /// the frame, and the rest of the output stays transparent.
     /// </summary>
     public void Export(PhotoCropExportRequest request)
     {
@@ -80,10 +80,15 @@ public sealed class SkiaPhotoEditorRenderer
         SKCanvas canvas = surface.Canvas;
         canvas.Clear(SKColors.Transparent);
         using var paint = new SKPaint { IsAntialias = true };
+        double scaleX = request.OutputWidth / request.SourceWidth, scaleY = request.OutputHeight / request.SourceHeight;
         canvas.DrawBitmap(
             source,
             visibleSource,
-            new SKRect(0, 0, request.OutputWidth, request.OutputHeight),
+            new SKRect(
+                (float)((visibleSource.Left - request.SourceX) * scaleX),
+                (float)((visibleSource.Top - request.SourceY) * scaleY),
+                (float)((visibleSource.Right - request.SourceX) * scaleX),
+                (float)((visibleSource.Bottom - request.SourceY) * scaleY)),
             new SKSamplingOptions(SKCubicResampler.Mitchell),
             paint);
 

@@ -66,6 +66,13 @@ public class RenderingTests : TestFiles
         Assert.True(exported.GetPixel(100, 1000).Red > 200);
         Assert.True(exported.GetPixel(1000, 1000).Blue > 200);
         Assert.Equal(File.GetLastWriteTimeUtc(source), File.GetLastWriteTimeUtc(output));
+
+        // A frame that runs past the image keeps the image at the frame's scale, not stretched.
+        string past = Path.Combine(Folder, "past.jpg");
+        editor.Export(new(source, past, -200, 0, 400, 400, PhotoEditorOrientation.Landscape, 400, 400));
+        using var pastExported = Decode(past);
+        Assert.True(pastExported.GetPixel(100, 200).Red < 50);
+        Assert.True(pastExported.GetPixel(300, 200).Red > 200);
     }
 
     [Fact]
