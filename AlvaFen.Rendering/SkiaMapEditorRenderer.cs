@@ -78,8 +78,8 @@ public sealed class SkiaMapEditorRenderer
             throw new InvalidOperationException("The crop extends outside the source image.");
 
         using var surface = SKSurface.Create(new SKImageInfo(
-            500,
-            500,
+            MapExportContract.OutputWidth,
+            MapExportContract.OutputHeight,
             SKColorType.Rgba8888,
             SKAlphaType.Premul)) ??
             throw new InvalidOperationException("Could not create the map export surface.");
@@ -94,8 +94,8 @@ public sealed class SkiaMapEditorRenderer
             new SKRect(
                 0,
                 0,
-                500,
-                500),
+                MapExportContract.OutputWidth,
+                MapExportContract.OutputHeight),
             new SKSamplingOptions(SKFilterMode.Linear, SKMipmapMode.Linear),
             paint);
 
@@ -145,8 +145,8 @@ public sealed class SkiaMapEditorRenderer
         // can be at most 451 and PinY at most 445.
         if (request.PinVisible &&
             (request.PinX < 0 || request.PinY < 0 ||
-             request.PinX + PinWidth > 500 ||
-             request.PinY + PinHeight > 500))
+             request.PinX + PinWidth > MapExportContract.OutputWidth ||
+             request.PinY + PinHeight > MapExportContract.OutputHeight))
         {
             throw new InvalidOperationException("The map pin must remain inside the crop.");
         }
@@ -164,9 +164,9 @@ public sealed class SkiaMapEditorRenderer
         path.CubicTo(x + PinWidth, y + 11, x + PinWidth - 8, y, x + 24.5f, y);
         path.Close();
 
-        using var pinablePath = path.Detach();
+        using var pinPath = path.Detach();
         using var paint = new SKPaint { Color = new SKColor(248, 79, 67), IsAntialias = true, Style = SKPaintStyle.Fill };
-        canvas.DrawPath(pinablePath, paint);
+        canvas.DrawPath(pinPath, paint);
         using var innerPaint = new SKPaint { Color = new SKColor(139, 53, 45), IsAntialias = true, Style = SKPaintStyle.Fill };
         // The inner dot sits on the centre line, 20 pixels below the top of the pin.
         canvas.DrawCircle(x + 24.5f, y + 20, 7, innerPaint);
