@@ -138,9 +138,8 @@ public sealed class RenderLibraryPublisher
     private static void DeleteTemporaryFile(string path) { if(File.Exists(path))File.Delete(path); }
     private static TeltemexRenderRequest CreateRenderRequest(RenderLibraryPublishMedia media,RenderLibraryProfile profile)
     {
-        var bounds = new RenderCanvasSize(profile.Key, profile.Width, profile.Height);
         return new TeltemexRenderRequest(
-            bounds,
+            new RenderCanvasSize(profile.Key, profile.Width, profile.Height),
             media.SourcePath,
             media.CaptureTimestamp?.Year.ToString(System.Globalization.CultureInfo.InvariantCulture)??string.Empty,
             media.Locations.OrderBy(item=>item.DisplayName,StringComparer.CurrentCultureIgnoreCase).Select(item=>item.DisplayName).FirstOrDefault()??string.Empty,

@@ -71,8 +71,7 @@ public sealed class SlideshowExporter
 
     private void RenderItem(SlideshowRenderItem item, string outputPath)
     {
-        TeltemexRenderRequest request = item.CreateRequest();
-        _renderer.RenderToFile(request, outputPath);
+        _renderer.RenderToFile(item.CreateRequest(), outputPath);
     }
 
     public static bool IsValidFolderName(string value)

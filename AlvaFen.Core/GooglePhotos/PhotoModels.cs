@@ -21,7 +21,7 @@ public sealed record PhotoFile(
     public CloudMediaReference Reference =>
         new(new PhotoFolder(Provider, DriveId, ParentItemId, Name, Path).SourceType,
             DriveId ?? "", ItemId, ParentItemId);
-};
+}
 
 public sealed record PhotoOrigin(
     string Provider,
