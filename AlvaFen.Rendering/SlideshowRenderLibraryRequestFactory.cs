@@ -71,15 +71,15 @@ public static class SlideshowRenderLibraryRequestFactory
             .Where(item => metadata.LocationIds.Contains(item.LocationId))
             .OrderBy(item => item.Name, StringComparer.CurrentCultureIgnoreCase)
             .ToList();
-        // The first location by culture-insensitive name order anchors the map fallback; no
+        // The first location by case-insensitive name order anchors the map fallback; no
         // matching locations gives null.
-        var locationHierarchy = locations.FirstOrDefault();
+        var firstLocation = locations.FirstOrDefault();
         // Called once so a map loader runs a single time for this request.
         var request = renderItem.CreateRequest();
         // The nearest-place map is looked up only when the render lacks a visual asset id or map
         // bytes; whatever the render supplies still takes precedence.
         ResolvedRenderMap? map = renderItem.MapVisualAssetId is null || request.MapImageBytes is null
-            ? RenderMapResolver.ResolveNearest(locationHierarchy, memoryContext)
+            ? RenderMapResolver.ResolveNearest(firstLocation, memoryContext)
             : null;
         return new(
             tenantId,
